@@ -1,4 +1,6 @@
+using System;
 using System.Diagnostics.CodeAnalysis;
+using static XACT3;
 
 namespace Solletix.Audio.Native
 {
@@ -16,6 +18,24 @@ namespace Solletix.Audio.Native
         /// Each subclass decides how its native object is let go.
         /// </summary>
         public abstract void Release();
+
+        /// <summary>
+        /// Throws for a failing HRESULT, with the message of the XACT failure.
+        /// </summary>
+        internal static void ThrowOnFailure(int hr)
+        {
+            switch (hr)
+            {
+                case >= 0: return;
+                case XACTENGINE_E_NOAUDIODEVICE: throw new NoAudioHardwareException();
+                case XACTENGINE_E_INVALIDDATA: throw new InvalidOperationException(StringResources.InvalidData);
+                case XACTENGINE_E_INVALIDCATEGORY: throw new InvalidOperationException(StringResources.InvalidCategory);
+                case XACTENGINE_E_INVALIDCUEINDEX: throw new InvalidOperationException(StringResources.InvalidCue);
+                case XACTENGINE_E_INVALIDVARIABLEINDEX: throw new InvalidOperationException(StringResources.InvalidVariableIndex);
+                case XACTENGINE_E_NOWAVEBANK: throw new InvalidOperationException(StringResources.NoWaveBank);
+                default: throw new InvalidOperationException(StringResources.UnexpectedError);
+            }
+        }
 
         internal AudioObject(IXACT3Engine* engine, void* xactObject, void* data)
         {
