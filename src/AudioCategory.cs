@@ -104,8 +104,8 @@ namespace Solletix.Audio
 		public virtual bool Equals(AudioCategory other)
 		{
 			// Equality uses only the engine and category ID and ignores the name, so two instances
-			// looked up with the same name compare equal.
-			return engine == other.engine && category == other.category;
+			// looked up with the same name compare equal. Null is never equal.
+			return !ReferenceEquals(other, null) && engine == other.engine && category == other.category;
 		}
 
 
@@ -130,7 +130,9 @@ namespace Solletix.Audio
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public static bool operator ==(AudioCategory a, AudioCategory b)
 		{
-			// Must stay consistent with Equals and with operator !=.
+			// Must stay consistent with Equals and with operator !=; null equals only null.
+			if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+				return ReferenceEquals(a, b);
 			return a.engine == b.engine && a.category == b.category;
 		}
 
@@ -144,7 +146,7 @@ namespace Solletix.Audio
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public static bool operator !=(AudioCategory a, AudioCategory b)
 		{
-			return a.engine != b.engine || a.category != b.category;
+			return !(a == b);
 		}
 	}
 

@@ -78,7 +78,10 @@ namespace Solletix.Audio
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public static bool operator ==(RendererDetail a, RendererDetail b)
         {
-            // The name, compared ordinally and case-sensitively, and the GUID must both match.
+            // The name, compared ordinally and case-sensitively, and the GUID must both match;
+            // null equals only null.
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+                return ReferenceEquals(a, b);
             return a.friendlyName == b.friendlyName && a.guid == b.guid;
         }
 

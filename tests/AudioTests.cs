@@ -46,6 +46,8 @@ namespace Solletix.Audio.Tests
 			Assert.True(renderer == engine.RendererDetails[0]);
 			Assert.True(renderer.Equals(engine.RendererDetails[0]));
 			Assert.Equal(renderer.GetHashCode(), engine.RendererDetails[0].GetHashCode());
+			Assert.False(renderer == null);
+			Assert.True(renderer != null);
 		}
 
 		[Fact]
@@ -56,6 +58,8 @@ namespace Solletix.Audio.Tests
 			Assert.True(effects.Equals(engine.GetCategory("Effects")));
 			Assert.Equal(effects.GetHashCode(), engine.GetCategory("Effects").GetHashCode());
 			Assert.True(effects != engine.GetCategory("Music"));
+			Assert.False(effects == null);
+			Assert.True(effects != null);
 
 			Cue engineCue = soundBank.GetCue("Engine");
 			Cue theme = soundBank.GetCue("Theme");
