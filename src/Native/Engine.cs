@@ -28,7 +28,7 @@ namespace Solletix.Audio.Native
             }
         }
 
-        internal static void raise_CueDestroyed(IntPtr ptrCue)
+        internal static void RaiseCueDestroyed(IntPtr ptrCue)
         {
             // The delegate is null while no handler is subscribed, so it is checked before
             // invoking.
@@ -96,7 +96,7 @@ namespace Solletix.Audio.Native
         static void OnNotification(XACT_NOTIFICATION* pNotification)
         {
             if (pNotification->type == XACTNOTIFICATIONTYPE_CUEDESTROYED)
-                raise_CueDestroyed((IntPtr)pNotification->pCue);
+                RaiseCueDestroyed((IntPtr)pNotification->pCue);
         }
 
         /// <summary>
