@@ -9,7 +9,7 @@ namespace Solletix.Native.Helpers
 
         #region constructors
 
-        private StringConverter(string managedString, bool native)
+        private StringConverter(string managedString, bool unicode)
         {
             // UTF-16 copy ending in a two-byte null terminator; a null string gives IntPtr.Zero.
             this.unmanagedStringPointer = Marshal.StringToHGlobalUni(managedString);
