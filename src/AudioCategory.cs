@@ -85,7 +85,6 @@ namespace Solletix.Audio
 		/// </summary>
 		/// <param name="other">The Object to compare with this AudioCategory</param>
 		/// <returns>true if value is equal to this AudioCategory; otherwise, false</returns>
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 		public override bool Equals(object other)
 		{
 			// A null or non-category object is never equal.
@@ -100,7 +99,6 @@ namespace Solletix.Audio
 		/// </summary>
 		/// <param name="other">The AudioCategory to compare with this AudioCategory</param>
 		/// <returns>True if this AudioCategory is equal to the specified AudioCategory; otherwise, false</returns>
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 		public virtual bool Equals(AudioCategory other)
 		{
 			// Equality uses only the engine and category ID and ignores the name, so two instances
@@ -127,7 +125,6 @@ namespace Solletix.Audio
 		/// <param name="a">The first AudioCategory</param>
 		/// <param name="b">The second AudioCategory</param>
 		/// <returns>True if 'a' is equal to 'b'</returns>
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public static bool operator ==(AudioCategory a, AudioCategory b)
 		{
 			// Must stay consistent with Equals and with operator !=; null equals only null.
@@ -143,7 +140,6 @@ namespace Solletix.Audio
 		/// <param name="a">The first AudioCategory</param>
 		/// <param name="b">The second AudioCategory</param>
 		/// <returns>True if 'a' is not equal to 'b'</returns>
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public static bool operator !=(AudioCategory a, AudioCategory b)
 		{
 			return !(a == b);

@@ -46,7 +46,6 @@ namespace Solletix.Audio
         /// </summary>
         /// <param name="other">Object to compare to the current Object.</param>
         /// <returns>True if the specified Object is equal to the current Object.</returns>
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public override bool Equals(object other)
         {
             // An object that is not a RendererDetail, including null, is never equal; otherwise
@@ -75,7 +74,6 @@ namespace Solletix.Audio
         /// <param name="a">First RendererDetail.</param>
         /// <param name="b">Second RendererDetail.</param>
         /// <returns>True if 'a' is equal to 'b'.</returns>
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public static bool operator ==(RendererDetail a, RendererDetail b)
         {
             // The name, compared ordinally and case-sensitively, and the GUID must both match;
@@ -92,7 +90,6 @@ namespace Solletix.Audio
         /// <param name="a">First RendererDetail.</param>
         /// <param name="b">Second RendererDetail.</param>
         /// <returns>True if 'a' is not equal to 'b'.</returns>
-        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public static bool operator !=(RendererDetail a, RendererDetail b)
         {
             // Defined as the negation of == so the two operators cannot disagree.
