@@ -68,9 +68,8 @@ namespace Solletix.Audio
 
 			// 3D settings are applied before Play, because Cue.Apply3D throws once a cue has
 			// played without them. The cue is not returned, so the caller cannot stop it.
-			Cue c;
 			Solletix.Audio.Native.Cue nc = ((Solletix.Audio.Native.SoundBank)nativeObject).GetCue(name);
-			c = new Cue(engine, nc, name);
+			Cue c = new Cue(engine, nc, name);
 			c.Apply3D(listener, emitter);
 			c.Play();
 		}
